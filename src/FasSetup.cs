@@ -1,0 +1,67 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using RalteVex.FAS.Setup;
+using Microsoft.AspNetCore.Identity;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace RalteVex.FAS.Setup;
+
+/// <summary>
+/// Scans every assembly already loaded into the current AppDomain, so registration classes in
+/// assemblies not yet loaded at call time are never found.
+/// </summary>
+public class FasSetup
+{
+    public static void RegisterAllFasDependencies<YourDbContext, YourIdentityUser>(IServiceCollection services, IConfigurationRoot configurationRoot) where YourDbContext : Microsoft.EntityFrameworkCore.DbContext where YourIdentityUser : IdentityUser<Guid>, new()
+    {
+        foreach (var l in AppDomain.CurrentDomain.GetAssemblies())
+        {
+            // Assemblies whose full name starts with this prefix are skipped before GetTypes is
+            // called on them.
+            if(l.FullName.StartsWith("Microsoft.AspNetCore.Server.IIS"))
+            {
+                continue;   
+            }
+            
+            var assembly = l;
+            var types = assembly.GetTypes();
+            // Abstract classes are not excluded, so an abstract implementation would make
+            // CreateInstance throw.
+            var registrationClasses = types.Where(t => typeof(IFasDependencyRegistration).IsAssignableFrom(t) && !t.IsInterface);
+
+            foreach (var t in registrationClasses)
+            {
+                // Needs a public parameterless constructor; any exception from a constructor or
+                // Register stops the whole scan.
+                var instance = (IFasDependencyRegistration)Activator.CreateInstance(t);
+                instance.Register(services, configurationRoot);
+            }
+
+            // Rejestracja klas implementujących IFasDependencyRegistrationWithGenerics
+            var registrationClassesWithGenerics = assembly.GetTypes()
+                .Where(t => t.GetInterfaces().Any(i => i == typeof(IFasDependencyRegistrationWithGenerics)));
+
+            // A class implementing both interfaces is registered twice, once through each loop.
+            foreach (var t in registrationClassesWithGenerics.ToList())
+            {
+                // Lookup by name only; an extra overload named Register makes GetMethod throw an
+                // ambiguous match exception.
+                var registerMethod = t.GetMethod("Register");
+                if (registerMethod != null)
+                {
+                    // Dostosowanie metody w celu użycia konkretnych typów context i identityUser
+                    var genericRegisterMethod = registerMethod.MakeGenericMethod(typeof(YourDbContext), typeof(YourIdentityUser));
+
+                    // Tworzenie wystąpienia klasy
+                    var instance = Activator.CreateInstance(t);
+
+                    // Wywołanie metody Register dynamicznie
+                    genericRegisterMethod.Invoke(instance, [services, configurationRoot]);
+                }
+            }
+        }
+    }
+}
