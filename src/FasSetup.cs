@@ -47,9 +47,9 @@ public class FasSetup
             // A class implementing both interfaces is registered twice, once through each loop.
             foreach (var t in registrationClassesWithGenerics.ToList())
             {
-                // Lookup by name only; an extra overload named Register makes GetMethod throw an
-                // ambiguous match exception.
-                var registerMethod = t.GetMethod("Register");
+                // Looked up on the interface, so neither an explicit implementation nor another
+                // public Register hides it.
+                var registerMethod = typeof(IFasDependencyRegistrationWithGenerics).GetMethod("Register");
                 if (registerMethod != null)
                 {
                     // Dostosowanie metody w celu użycia konkretnych typów context i identityUser

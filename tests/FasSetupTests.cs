@@ -39,6 +39,19 @@ public class GenericRegistration : IFasDependencyRegistrationWithGenerics
     }
 }
 
+public class BothRegistration : IFasDependencyRegistration, IFasDependencyRegistrationWithGenerics
+{
+    public void Register(IServiceCollection services, IConfigurationRoot configurationRoot)
+    {
+        services.AddSingleton("plain");
+    }
+
+    void IFasDependencyRegistrationWithGenerics.Register<TContext, TIdentityUser>(IServiceCollection services, IConfigurationRoot configurationRoot)
+    {
+        services.AddSingleton("generic");
+    }
+}
+
 public class FasSetupTests
 {
     private static IServiceProvider Run()
@@ -63,5 +76,11 @@ public class FasSetupTests
         var closed = Run().GetRequiredService<ClosedTypes>();
         Assert.Equal(typeof(TestDbContext), closed.Context);
         Assert.Equal(typeof(TestUser), closed.User);
+    }
+
+    [Fact]
+    public void ClassWithBothInterfacesAndExplicitGenericRegistersTwice()
+    {
+        Assert.Equal(new[] { "plain", "generic" }, Run().GetServices<string>());
     }
 }
