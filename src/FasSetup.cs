@@ -28,9 +28,8 @@ public class FasSetup
             
             var assembly = l;
             var types = assembly.GetTypes();
-            // Abstract classes are not excluded, so an abstract implementation would make
-            // CreateInstance throw.
-            var registrationClasses = types.Where(t => typeof(IFasDependencyRegistration).IsAssignableFrom(t) && !t.IsInterface);
+            // Abstract and open generic classes are skipped, as CreateInstance would throw on them.
+            var registrationClasses = types.Where(t => typeof(IFasDependencyRegistration).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract && !t.ContainsGenericParameters);
 
             foreach (var t in registrationClasses)
             {
@@ -42,7 +41,7 @@ public class FasSetup
 
             // Rejestracja klas implementujących IFasDependencyRegistrationWithGenerics
             var registrationClassesWithGenerics = assembly.GetTypes()
-                .Where(t => t.GetInterfaces().Any(i => i == typeof(IFasDependencyRegistrationWithGenerics)));
+                .Where(t => t.GetInterfaces().Any(i => i == typeof(IFasDependencyRegistrationWithGenerics)) && !t.IsAbstract && !t.ContainsGenericParameters);
 
             // A class implementing both interfaces is registered twice, once through each loop.
             foreach (var t in registrationClassesWithGenerics.ToList())

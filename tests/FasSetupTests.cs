@@ -52,6 +52,14 @@ public class BothRegistration : IFasDependencyRegistration, IFasDependencyRegist
     }
 }
 
+public abstract class AbstractRegistration : BothRegistration
+{
+}
+
+public class OpenRegistration<T> : BothRegistration
+{
+}
+
 public class FasSetupTests
 {
     private static IServiceProvider Run()
@@ -82,5 +90,11 @@ public class FasSetupTests
     public void ClassWithBothInterfacesAndExplicitGenericRegistersTwice()
     {
         Assert.Equal(new[] { "plain", "generic" }, Run().GetServices<string>());
+    }
+
+    [Fact]
+    public void AbstractAndOpenGenericClassesAreSkipped()
+    {
+        Assert.Null(Record.Exception(Run));
     }
 }
