@@ -17,16 +17,15 @@ public class FasSetup
 {
     public static void RegisterAllFasDependencies<YourDbContext, YourIdentityUser>(IServiceCollection services, IConfigurationRoot configurationRoot) where YourDbContext : Microsoft.EntityFrameworkCore.DbContext where YourIdentityUser : IdentityUser<Guid>, new()
     {
-        foreach (var l in AppDomain.CurrentDomain.GetAssemblies())
+        foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
         {
             // Assemblies whose full name starts with this prefix are skipped before GetTypes is
             // called on them.
-            if(l.FullName.StartsWith("Microsoft.AspNetCore.Server.IIS"))
+            if(assembly.FullName.StartsWith("Microsoft.AspNetCore.Server.IIS"))
             {
                 continue;   
             }
             
-            var assembly = l;
             var types = assembly.GetTypes();
             // Abstract and open generic classes are skipped, as CreateInstance would throw on them.
             var registrationClasses = types.Where(t => typeof(IFasDependencyRegistration).IsAssignableFrom(t) && !t.IsInterface && !t.IsAbstract && !t.ContainsGenericParameters);
